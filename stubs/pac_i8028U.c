@@ -118,7 +118,7 @@ short pac_i8028U_GetLibVersion(void)
 
 void pac_i8028U_GetLibDate(unsigned char *libDate)
 {
-    strcpy((char *)libDate, __DATE__);
+    strcpy((char *)libDate, __DATE__ " " __TIME__);
 }
 
 short pac_i8028U_GetFirmwareVersion(int slot, short *ver)

@@ -76,7 +76,7 @@ short pac_i8172W_GetLibVersion(void)
 
 void pac_i8172W_GetLibDate(unsigned char *libDate)
 {
-    strcpy((char *)libDate, __DATE__);
+    strcpy((char *)libDate, __DATE__ " " __TIME__);
 }
 
 short pac_i8172W_Init(int Slot)

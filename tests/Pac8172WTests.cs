@@ -15,7 +15,7 @@ namespace tests
         public void LibVersionAndDate()
         {
             Assert.NotEqual(0, pac8172W.LibVersion());
-            Assert.Matches(@"^[A-Z][a-z]{2} [ \d]\d \d{4}$", pac8172W.LibDate().TrimEnd('\0'));
+            Assert.Matches(@"^[A-Z][a-z]{2} [ \d]\d \d{4} \d{2}:\d{2}:\d{2}$", pac8172W.LibDate().TrimEnd('\0'));
         }
 
         [Fact]

@@ -152,7 +152,7 @@ namespace pac8172WNet
           // The 32-byte buffer is converted whole, so bytes after the driver's terminating zero
           // come back as '\0' characters in the string; callers comparing or printing the date may
           // need to trim them. Non-ASCII bytes become '?' during the ASCII decode.
-          return (System.Text.UnicodeEncoding.Unicode.GetString(System.Text.Encoding.Convert(System.Text.Encoding.ASCII, System.Text.Encoding.Unicode, b), 0, b.Length));
+          return (System.Text.UnicodeEncoding.Unicode.GetString(System.Text.Encoding.Convert(System.Text.Encoding.ASCII, System.Text.Encoding.Unicode, b)));
         }
 
         public static string Arr2Str(byte[] buffer)

@@ -254,7 +254,7 @@ namespace pac_i8028UNet
             Encoding asc = Encoding.ASCII;
             Encoding utf16 = Encoding.Unicode;
             byte[] t = Encoding.Convert(asc, utf16, b);
-            return utf16.GetString(t, 0, b.Length);
+            return utf16.GetString(t);
         }
 
         /// <summary>
