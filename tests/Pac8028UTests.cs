@@ -18,6 +18,7 @@ namespace tests
             short firmware = 0;
             Assert.Equal(0, pac8028U.FirmwareVersion(Slot, ref firmware));
             Assert.NotEqual(0, firmware);
+            Assert.NotEqual(0, pac8028U.FirmwareVersion(8, ref firmware));
             Assert.NotEqual(0, pac8028U.LibVersion());
             Assert.Matches(@"^[A-Z][a-z]{2} [ \d]\d \d{4} \d{2}:\d{2}:\d{2}$", pac8028U.LibDate().TrimEnd('\0'));
         }

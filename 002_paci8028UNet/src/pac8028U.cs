@@ -86,8 +86,7 @@ namespace pac_i8028UNet
 
         public static short FirmwareVersion(int slot, ref short firmware)
         {
-            pac_i8028U_GetFirmwareVersion(slot, ref firmware);
-            return (0);
+            return pac_i8028U_GetFirmwareVersion(slot, ref firmware);
         }
 
         /// <summary>
