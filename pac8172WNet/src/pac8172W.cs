@@ -6,7 +6,7 @@ namespace pac8172WNet
     {
         public static short LibVersion()
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_GetLibVersion());
+            return (NativeMethods.pac_i8172W_GetLibVersion());
         }
 
         public static string LibDate()
@@ -15,7 +15,7 @@ namespace pac8172WNet
             // its length; the driver must never write more than 32 bytes here.
             Byte[] b = new Byte[32];
 
-            pac8172W.LANNOTRA.pac_i8172W_GetLibDate(b);
+            NativeMethods.pac_i8172W_GetLibDate(b);
             return AscArr2Str(b);
         }
 
@@ -27,7 +27,7 @@ namespace pac8172WNet
         {
             short r;
 
-            r = pac8172W.LANNOTRA.pac_i8172W_Init(slot);
+            r = NativeMethods.pac_i8172W_Init(slot);
 
             return r;
         }
@@ -37,13 +37,13 @@ namespace pac8172WNet
             // Each write prints a trace line to standard output before the native call, so these
             // methods produce console output on every call.
             Console.WriteLine("WriteDOGroup");
-            pac8172W.LANNOTRA.pac_i8172W_WriteDOGroup(iSlot, iPort, iGroup, iData);
+            NativeMethods.pac_i8172W_WriteDOGroup(iSlot, iPort, iGroup, iData);
         }
         
         public static void DIO_WriteDOBit(int iSlot, int iPort, int iGroup, int iChannel, int iStatus)
         {
             Console.WriteLine("DIO_WriteDOBit");
-            pac8172W.LANNOTRA.pac_i8172W_DIO_WriteDOBit(iSlot, iPort, iGroup, iChannel, iStatus);
+            NativeMethods.pac_i8172W_DIO_WriteDOBit(iSlot, iPort, iGroup, iChannel, iStatus);
         }
         
         /// <summary>
@@ -53,23 +53,23 @@ namespace pac8172WNet
         public static void DIO_WriteDOGroup(int iSlot, int iPort, int iGroup, UInt16 iData)
         {
             Console.WriteLine("DIO Write DO Group\n");
-            pac8172W.LANNOTRA.pac_i8172W_DIO_WriteDOGroup(iSlot, iPort, iGroup, iData);
+            NativeMethods.pac_i8172W_DIO_WriteDOGroup(iSlot, iPort, iGroup, iData);
         }
 
         public static void WriteDOBit(int iSlot, int iPort, int iGroup, int iChannel,int iStatus)
         {
             Console.WriteLine("writeDOBit");
-            pac8172W.LANNOTRA.pac_i8172W_WriteDOBit(iSlot, iPort, iGroup, iChannel,iStatus);
+            NativeMethods.pac_i8172W_WriteDOBit(iSlot, iPort, iGroup, iChannel,iStatus);
         }
 
         public static UInt16 ReadDIGroup(int iSlot, int iPort, int iGroup)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadDIGroup(iSlot, iPort, iGroup));
+            return (NativeMethods.pac_i8172W_ReadDIGroup(iSlot, iPort, iGroup));
         }
 
         public static UInt16 ReadDIBit(int iSlot, int iPort, int iGroup, int iChannel)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadDIBit(iSlot, iPort, iGroup, iChannel));
+            return (NativeMethods.pac_i8172W_ReadDIBit(iSlot, iPort, iGroup, iChannel));
         }
 
         /// <summary>
@@ -78,22 +78,22 @@ namespace pac8172WNet
         /// </summary>
         public static Int16 ReadDIGroupstatus(int iSlot, int iPort, int iGroup)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadInputGroupStatus(iSlot, iPort, iGroup));
+            return (NativeMethods.pac_i8172W_ReadInputGroupStatus(iSlot, iPort, iGroup));
         }
 
         public static Int16 ReadInputGroupStatus(int iSlot, int iPort, int iGroup)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadInputGroupStatus(iSlot, iPort, iGroup));
+            return (NativeMethods.pac_i8172W_ReadInputGroupStatus(iSlot, iPort, iGroup));
         }
 
         public static UInt16 DIO_ReadDIGroup(int iSlot, int iPort, int iGroup)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_DIO_ReadDIGroup(iSlot, iPort, iGroup));
+            return (NativeMethods.pac_i8172W_DIO_ReadDIGroup(iSlot, iPort, iGroup));
         }
 
         public static UInt16 DIO_ReadDIBit(int iSlot, int iPort, int iGroup, int iChannel)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_DIO_ReadDIBit(iSlot, iPort, iGroup, iChannel));
+            return (NativeMethods.pac_i8172W_DIO_ReadDIBit(iSlot, iPort, iGroup, iChannel));
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace pac8172WNet
         /// </summary>
         public static short ReadAIHex(int iSlot, int iPort, int iGroup, short bitMode, ref short chIndex, ref short aiHex)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadAIHex(iSlot, iPort, iGroup, bitMode, ref chIndex, ref aiHex));
+            return (NativeMethods.pac_i8172W_ReadAIHex(iSlot, iPort, iGroup, bitMode, ref chIndex, ref aiHex));
         }
 
         /// <summary>
@@ -111,12 +111,12 @@ namespace pac8172WNet
         /// </summary>
         public static void AIHexToFloat(short hexData, short typeCode, short bitMode, ref float fData)
         {
-            pac8172W.LANNOTRA.pac_i8172W_AIHexToFloat(hexData, typeCode, bitMode, ref fData);
+            NativeMethods.pac_i8172W_AIHexToFloat(hexData, typeCode, bitMode, ref fData);
         }
 
         public static short ReadAI_Ch(int iSlot, int iPort, int iGroup, short bitMode, short typeCode, short chIndex, ref float aiFloat)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadAI_Ch(iSlot, iPort, iGroup, bitMode, typeCode, chIndex, ref aiFloat));
+            return (NativeMethods.pac_i8172W_ReadAI_Ch(iSlot, iPort, iGroup, bitMode, typeCode, chIndex, ref aiFloat));
         }
 
 
@@ -127,7 +127,7 @@ namespace pac8172WNet
         /// </summary>
         public static short ReadAI_All(int iSlot, int iPort, int iGroup, short bitMode, short isSingleEnded, short[] typeCode, float[] aiFloat)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_ReadAI_All(iSlot, iPort, iGroup, bitMode, isSingleEnded, typeCode, aiFloat));
+            return (NativeMethods.pac_i8172W_ReadAI_All(iSlot, iPort, iGroup, bitMode, isSingleEnded, typeCode, aiFloat));
         }
 
         /// <summary>
@@ -136,11 +136,11 @@ namespace pac8172WNet
         /// </summary>
         public static short WriteAOHex(int iSlot, int iPort, int iGroup, short bitMode, short iChannel, short aoHexData, Int16 ifDelay)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_WriteAOHex(iSlot, iPort, iGroup, bitMode, iChannel, aoHexData, ifDelay));
+            return (NativeMethods.pac_i8172W_WriteAOHex(iSlot, iPort, iGroup, bitMode, iChannel, aoHexData, ifDelay));
         }
         public static short WriteAOFloat(int iSlot, int iPort, int iGroup, short bitMode, short iChannel, short typeCode, float aoFloat, Int16 ifDelay)
         {
-            return (pac8172W.LANNOTRA.pac_i8172W_WriteAOFloat(iSlot, iPort, iGroup, bitMode, iChannel, typeCode, aoFloat, ifDelay));
+            return (NativeMethods.pac_i8172W_WriteAOFloat(iSlot, iPort, iGroup, bitMode, iChannel, typeCode, aoFloat, ifDelay));
         }
 
 
@@ -168,7 +168,7 @@ namespace pac8172WNet
         /// the native signatures exactly, since a mismatched width shifts every following argument
         /// on the stack.
         /// </summary>
-        private class LANNOTRA
+        private class NativeMethods
         {
             #region PCI-8172W for .Net (Low level)
 
