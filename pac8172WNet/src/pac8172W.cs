@@ -25,11 +25,7 @@ namespace pac8172WNet
         /// </summary>
         public static short Init(int slot)
         {
-            short r;
-
-            r = NativeMethods.pac_i8172W_Init(slot);
-
-            return r;
+            return NativeMethods.pac_i8172W_Init(slot);
         }
 
         public static void WriteDOGroup(int iSlot, int iPort, int iGroup, UInt16 iData)
