@@ -167,14 +167,14 @@ namespace pac_i8028UNet
             pac_i8028U_ReadPowerOnHex_AO(slot, ch, ref gain, ref hVal);
         }
 
-        public static short WriteSafeHex_AO(int slot, int ch, short gain, short fVal)
+        public static short WriteSafeHex_AO(int slot, int ch, short gain, short hVal)
         {
-            return pac_i8028U_WriteSafeHex_AO(slot, ch, gain, fVal);
+            return pac_i8028U_WriteSafeHex_AO(slot, ch, gain, hVal);
         }
 
-        public static void ReadSafeHex_AO(int slot, int ch, ref short gain, ref short fVal)
+        public static void ReadSafeHex_AO(int slot, int ch, ref short gain, ref short hVal)
         {
-            pac_i8028U_ReadSafeHex_AO(slot, ch, ref gain, ref fVal);
+            pac_i8028U_ReadSafeHex_AO(slot, ch, ref gain, ref hVal);
         }
 
         /// <summary>
